@@ -1,0 +1,87 @@
+/*
+ * Holds the user preferences with their defaults (pt-BR, volume 0.8, mute off, no repeat, playing
+ * panel shown) and loads and saves them as JSON through the source-generated context. Carregar
+ * never returns null: a missing file, a literal null, unreadable text or invalid JSON each give a
+ * new default instance. Salvar creates the parent folder first and ignores any failure silently.
+ */
+using System.IO;
+using System.Text.Json;
+
+namespace MusicPlayer.Nucleo
+{
+    /// <summary>
+    /// Configuracoes persistidas entre sessoes do aplicativo.
+    /// </summary>
+    public sealed class Configuracoes
+    {
+        public string Idioma { get; set; } = "pt-BR";
+
+        public double Volume { get; set; } = 0.8;
+
+        public bool Mudo { get; set; }
+
+        public ModoRepeticao ModoRepeticao { get; set; } = ModoRepeticao.Nenhum;
+
+        public bool PainelTocandoVisivel { get; set; } = true;
+    }
+
+    /// <summary>
+    /// Persistencia simples das configuracoes do aplicativo.
+    /// </summary>
+    public sealed class GerenciadorConfiguracoes
+    {
+        private readonly string _caminho;
+
+        public GerenciadorConfiguracoes(string caminho)
+        {
+            _caminho = caminho;
+        }
+
+        public Configuracoes Carregar()
+        {
+            try
+            {
+                if (!File.Exists(_caminho))
+                {
+                    return new Configuracoes();
+                }
+
+                var conteudo = File.ReadAllText(_caminho);
+                // Properties missing from the JSON keep the values from the property initializers,
+                // because deserialization starts from a new instance.
+                var carregada = JsonSerializer.Deserialize(conteudo, ContextoJson.Default.Configuracoes);
+
+                if (carregada is null)
+                {
+                    return new Configuracoes();
+                }
+
+                return carregada;
+            }
+            catch
+            {
+                return new Configuracoes();
+            }
+        }
+
+        public void Salvar(Configuracoes config)
+        {
+            try
+            {
+                var dir = Path.GetDirectoryName(_caminho);
+                // For a bare file name GetDirectoryName gives an empty string, so no folder is
+                // created and the relative path is used as it is.
+                if (!string.IsNullOrEmpty(dir))
+                {
+                    Directory.CreateDirectory(dir);
+                }
+
+                var conteudo = JsonSerializer.Serialize(config, ContextoJson.Default.Configuracoes);
+                File.WriteAllText(_caminho, conteudo);
+            }
+            catch
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+/*
+ * Carries the tags read for one track from LeitorMetadados to ItemFila.AplicarMetadados.
+ */
+using System;
+
+namespace MusicPlayer.Nucleo;
+
+public sealed record MetadadosMusica(
+    string? Titulo,
+    string? Artista,
+    string? Album,
+    TimeSpan Duracao,
+    DateTime? ModificadoUtc = null);
