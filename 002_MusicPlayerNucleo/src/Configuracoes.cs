@@ -1,6 +1,7 @@
 /*
  * Holds the user preferences with their defaults (pt-BR, volume 0.8, mute off, no repeat, playing
- * panel shown) and loads and saves them as JSON through the source-generated context. Carregar
+ * panel shown) and loads and saves them as JSON through the source-generated context, by default
+ * in configuracoes.json in the app's data folder. Carregar
  * never returns null: a missing file, a literal null, unreadable text or invalid JSON each give a
  * new default instance. Salvar creates the parent folder first and ignores any failure silently.
  */
@@ -14,15 +15,24 @@ namespace MusicPlayer.Nucleo
     /// </summary>
     public sealed class Configuracoes
     {
-        public string Idioma { get; set; } = "pt-BR";
+        /// <summary>
+        /// Null means following the Windows language.
+        /// </summary>
+        public string? Idioma { get; set; } = "pt-BR";
 
         public double Volume { get; set; } = 0.8;
 
         public bool Mudo { get; set; }
 
-        public ModoRepeticao ModoRepeticao { get; set; } = ModoRepeticao.Nenhum;
+        public ModoRepeticao ModoRepeticao { get; set; } = ModoRepeticao.Desligado;
 
         public bool PainelTocandoVisivel { get; set; } = true;
+
+        private static string Arquivo => Path.Combine(PastasAplicativo.Dados, "configuracoes.json");
+
+        public static Configuracoes Carregar() => new GerenciadorConfiguracoes(Arquivo).Carregar();
+
+        public void Salvar() => new GerenciadorConfiguracoes(Arquivo).Salvar(this);
     }
 
     /// <summary>

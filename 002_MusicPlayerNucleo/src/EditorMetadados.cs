@@ -1,8 +1,9 @@
 /*
- * Reads song tags from local files through the Windows storage API and fills in a missing artist
- * and title from the file name. LerAsync opens the file as a StorageFile, reads its music
+ * Reads and writes song tags of local files through the Windows storage API and fills in a missing
+ * artist and title from the file name. LerAsync opens the file as a StorageFile, reads its music
  * properties and maps them into a TagsMusica, returning null instead of throwing when the file
- * cannot be read. SugerirPeloNome is a separate step with no file access that callers can apply to
+ * cannot be read. SalvarAsync writes them back the same way and returns the error text instead of
+ * throwing, after retrying a file that another program holds. SugerirPeloNome is a separate step with no file access that callers can apply to
  * those tags afterwards. PodeEditar only checks the path's extension against a fixed set.
  */
 using System.Runtime.InteropServices;
@@ -87,9 +88,9 @@ public static class EditorMetadados
             return new TagsMusica(Titulo: propriedades.Title ?? string.Empty,
                                   Artista: propriedades.Artist ?? string.Empty,
                                   Album: propriedades.Album ?? string.Empty,
-                                  AnoAlbum: propriedades.TrackNumber,
+                                  Faixa: propriedades.TrackNumber,
                                   Ano: propriedades.Year,
-                                  Generos: string.Join(SeparadorGeneros, propriedades.Genre));
+                                  Genero: string.Join(SeparadorGeneros, propriedades.Genre));
         }
         catch (Exception ex) when (EhErroArquivo(ex))
         {
@@ -97,6 +98,46 @@ public static class EditorMetadados
             // exception still reaches the caller.
             System.Diagnostics.Trace.TraceWarning($"Tags não lidas de {caminho}: {ex.Message}");
             return null;
+        }
+    }
+
+    /// <summary>
+    /// Grava as tags pelas mesmas MusicProperties da leitura. Devolve null quando grava, ou o texto
+    /// do erro para mostrar.
+    /// </summary>
+    public static async Task<string?> SalvarAsync(string caminho, TagsMusica tags)
+    {
+        ArgumentNullException.ThrowIfNull(tags);
+
+        for (var tentativa = 1; ; tentativa++)
+        {
+            try
+            {
+                var propriedades = await ObterPropriedadesAsync(caminho);
+                propriedades.Title = tags.Titulo ?? string.Empty;
+                propriedades.Artist = tags.Artista ?? string.Empty;
+                propriedades.Album = tags.Album ?? string.Empty;
+                propriedades.TrackNumber = tags.Faixa;
+                propriedades.Year = tags.Ano;
+                // "Rock; Pop" goes back as the two genres it was joined from.
+                propriedades.Genre.Clear();
+                foreach (var genero in (tags.Genero ?? string.Empty).Split(
+                             SeparadorGeneros, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+                    propriedades.Genre.Add(genero);
+
+                await propriedades.SavePropertiesAsync();
+                return null;
+            }
+            catch (Exception ex) when (ex.HResult == ErroCompartilhamento && tentativa < TentativasGravacao)
+            {
+                // Another program, such as an indexer, still holds the file: waits and tries again.
+                await Task.Delay(EsperaEntreTentativasMs);
+            }
+            catch (Exception ex) when (EhErroArquivo(ex))
+            {
+                System.Diagnostics.Trace.TraceWarning($"Tags não gravadas em {caminho}: {ex.Message}");
+                return ex.Message;
+            }
         }
     }
 

@@ -1,110 +1,107 @@
 /*
- * Keeps a snapshot of the playback queue (saved tracks, current index and position) and reads and
- * writes it as JSON at one fixed path, using the source-generated context. Carregar returns null
- * when the file is missing, unreadable or not valid JSON, so callers can read null as "no saved
- * queue". Salvar deletes the file rather than writing a null state or an empty queue. Every
- * file-system or serialization error is swallowed, so neither method throws to its caller.
+ * Saves the play queue, the index of the current song and the playback position to a JSON file in
+ * the app's data folder, and reads them back on the next launch. Capturar takes a snapshot from a
+ * FilaReproducao, Salvar writes it, and Carregar reads it, passing the result through Converter to
+ * upgrade a file that only held a list of paths. Load and save both log I/O and JSON errors
+ * instead of throwing, so a missing or damaged file yields an empty queue.
  */
-using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
-namespace MusicPlayer.Nucleo
+namespace MusicPlayer.Nucleo;
+
+/// <summary>Fila e posição da música para restaurar ao relançar o app.</summary>
+/// <remarks>
+/// Formatos antigos guardavam a fila como lista de caminhos; a conversão os importa sem perder a fila.
+/// </remarks>
+public sealed class EstadoFila
 {
-    /// <summary>
-    /// Estado serializavel da fila de reproducao.
-    /// </summary>
-    public sealed class EstadoFila
+    private static string Arquivo => Path.Combine(PastasAplicativo.Dados, "fila.json");
+
+    public IReadOnlyList<MusicaSalva> Itens
     {
-        public IReadOnlyList<MusicaSalva> Itens { get; init; } = [];
-
-        /// <summary>
-        /// Arquivos is left out of the written JSON while it is null. Itens is always written and
-        /// defaults to an empty list.
-        /// </summary>
-        [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-        public IReadOnlyList<string>? Arquivos { get; init; }
-
-        public int IndiceAtual { get; init; }
-
-        public double PosicaoSegundos { get; init; }
+        get => itens;
+        // A null list, such as an explicit null in the JSON, is stored as empty, so Itens is never
+        // null.
+        init => itens = value ?? [];
     }
 
+    /// <summary>Chave do formato antigo, lida apenas para migrar a sessão salva.</summary>
+    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+    public IReadOnlyList<string>? Arquivos { get; init; }
+
     /// <summary>
-    /// Persistencia do <see cref="EstadoFila"/> em JSON na pasta de configuracao.
+    /// -1 means no current song.
     /// </summary>
-    public sealed class ArmazenamentoFila
+    public int IndiceAtual { get; init; } = -1;
+
+    public double PosicaoSegundos { get; init; }
+
+    public static EstadoFila Capturar(FilaReproducao fila, TimeSpan posicao)
     {
-        private readonly string _caminho;
+        ArgumentNullException.ThrowIfNull(fila);
 
-        public ArmazenamentoFila(string caminho)
+        // The position is kept only when a song is current and is never below zero, so -2 s is
+        // saved as 0.
+        return new EstadoFila
         {
-            _caminho = caminho;
+            Itens = fila.Itens.Select(MusicaSalva.De).ToList(),
+            IndiceAtual = fila.IndiceAtual,
+            PosicaoSegundos = fila.Atual is null ? 0 : Math.Max(0, posicao.TotalSeconds)
+        };
+    }
+
+    public static EstadoFila Carregar() => Carregar(Arquivo);
+
+    public void Salvar() => Salvar(Arquivo);
+
+    internal static EstadoFila Carregar(string arquivo)
+    {
+        try
+        {
+            if (File.Exists(arquivo))
+                return Converter(JsonSerializer.Deserialize(File.ReadAllText(arquivo), ContextoJson.Default.EstadoFila));
+        }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or JsonException or NotSupportedException)
+        {
+            System.Diagnostics.Trace.TraceError(ex.ToString());
         }
 
-        public EstadoFila? Carregar()
-        {
-            try
-            {
-                if (!File.Exists(_caminho))
-                {
-                    return null;
-                }
+        // Reached when the file does not exist or reading it failed.
+        return new EstadoFila();
+    }
 
-                var conteudo = File.ReadAllText(_caminho);
-                // A file whose whole content is the JSON literal null deserializes to null, which
-                // reaches the caller the same way as a missing file.
-                return JsonSerializer.Deserialize(conteudo, ContextoJson.Default.EstadoFila);
-            }
-            catch
+    /// <summary>Adapta sessões gravadas pela versão em que a fila tinha apenas caminhos.</summary>
+    private static EstadoFila Converter(EstadoFila? estado)
+    {
+        // Only a state with no items and at least one old path is converted; each path becomes a
+        // MusicaSalva with only its path filled in, and index and position carry over.
+        if (estado is { Itens.Count: 0, Arquivos: [_, ..] txt })
+            return new EstadoFila
             {
-                return null;
-            }
+                Itens = txt.Select(caminho => new MusicaSalva(caminho, null, null, null, 0, null)).ToList(),
+                IndiceAtual = estado.IndiceAtual,
+                PosicaoSegundos = estado.PosicaoSegundos
+            };
+
+        // A file holding the JSON literal null also yields an empty state.
+        return estado ?? new EstadoFila();
+    }
+
+    internal void Salvar(string arquivo)
+    {
+        try
+        {
+            // Creates the data folder on the first save.
+            Directory.CreateDirectory(Path.GetDirectoryName(arquivo)!);
+            File.WriteAllText(arquivo, JsonSerializer.Serialize(this, ContextoJson.Default.EstadoFila));
         }
-
-        public void Salvar(EstadoFila? estado)
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or NotSupportedException)
         {
-            try
-            {
-                var dir = Path.GetDirectoryName(_caminho);
-                if (!string.IsNullOrEmpty(dir))
-                {
-                    Directory.CreateDirectory(dir);
-                }
-
-                // A null state or zero items removes any earlier file, so the next Carregar
-                // returns null instead of an empty queue.
-                if (estado is null || estado.Itens.Count == 0)
-                {
-                    if (File.Exists(_caminho))
-                    {
-                        File.Delete(_caminho);
-                    }
-
-                    return;
-                }
-
-                var conteudo = JsonSerializer.Serialize(estado, ContextoJson.Default.EstadoFila);
-                File.WriteAllText(_caminho, conteudo);
-            }
-            catch
-            {
-            }
-        }
-
-        public void Limpar()
-        {
-            try
-            {
-                if (File.Exists(_caminho))
-                {
-                    File.Delete(_caminho);
-                }
-            }
-            catch
-            {
-            }
+            System.Diagnostics.Trace.TraceError(ex.ToString());
         }
     }
+
+    private readonly IReadOnlyList<MusicaSalva> itens = [];
 }
