@@ -26,7 +26,7 @@ namespace MusicPlayer
     /// <summary>
     /// Provides application-specific behavior to supplement the default Application class.
     /// </summary>
-    public partial class App : global::Microsoft.UI.Xaml.Application, global::Microsoft.UI.Xaml.Markup.IXamlMetadataProvider
+    public partial class App : global::Microsoft.UI.Xaml.Application
     {
         /// <summary>
         /// Set in the constructor so the static ReceberAtivacao can reach the app; calls made

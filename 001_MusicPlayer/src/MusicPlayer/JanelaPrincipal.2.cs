@@ -47,7 +47,7 @@ using WinRT;
 
 namespace MusicPlayer
 {
-    public sealed partial class JanelaPrincipal : Window, Microsoft.UI.Xaml.Markup.IComponentConnector
+    public sealed partial class JanelaPrincipal : Window
     {
         /// <summary>
         /// All content and the copyable text are built before waiting on the dialog gate, so the
@@ -296,10 +296,10 @@ namespace MusicPlayer
                 return null;
             }
         }
-        private async void grdPrincipal_Drop(object? sender, DragEventArgs e)
+        private async Task SoltarAsync(DragEventArgs e)
         {
             // The deferral keeps the drop operation open while the storage items and the queue
-            // append are awaited in this async void handler.
+            // append are awaited; grdRaiz_Drop hands this task to Disparar.
             DragOperationDeferral deferral = e.GetDeferral();
             try
             {
@@ -315,8 +315,8 @@ namespace MusicPlayer
             }
             finally
             {
-                // Completing in finally ends the drop even if reading items or queueing throws,
-                // although that exception still escapes the async void handler.
+                // Completing in finally ends the drop even if reading items or queueing throws; that
+                // exception still reaches Disparar, which logs and shows it.
                 deferral.Complete();
             }
         }

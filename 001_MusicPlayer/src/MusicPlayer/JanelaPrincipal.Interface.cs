@@ -28,7 +28,6 @@ using Windows.Foundation;
 using Windows.Media;
 using Windows.Media.Core;
 using Windows.Media.Playback;
-using Windows.System;
 
 namespace MusicPlayer;
 
@@ -77,7 +76,7 @@ public sealed partial class JanelaPrincipal : Window
     private DispatcherQueueTimer? _temporizadorFiltro;
     private bool _botaoLimparFiltroLigado;
 
-    private string _idiomaEscolhido;
+    private string? _idiomaEscolhido;
 
     private const int LarguraDialogoMetadados = 420;
     private const double FaixaMaxima = 999;

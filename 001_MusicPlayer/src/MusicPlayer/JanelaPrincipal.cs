@@ -163,7 +163,7 @@ public sealed partial class JanelaPrincipal : Window
         // never interrupts a track that is already loaded.
         if (_ocioso)
         {
-            await TocarAsync(itens[0], reproduzir: true);
+            await TocarAsync(itens[0], iniciar: true);
         }
     }
 
@@ -178,30 +178,7 @@ public sealed partial class JanelaPrincipal : Window
 
     private void abbAdicionarArquivos_Click(object sender, RoutedEventArgs e) => Disparar(AdicionarArquivosAsync());
 
-    private async Task AdicionarArquivosAsync()
-    {
-        var itens = await SelecionadorParaWinUi.SelecionarArquivosAsync(
-            _janela.AppWindow.Id,
-            Textos.Obter("EscolherArquivos"),
-            Textos.Obter("ArquivosMusica"),
-            ExtensoesSuportadas.Todas);
-        // A cancelled picker, whether null or an empty selection, adds nothing.
-        if (itens is { Count: > 0 })
-        {
-            await AdicionarAoFimAsync(itens.Select(i => i.Path));
-        }
-    }
-
     private void abbAdicionarPasta_Click(object sender, RoutedEventArgs e) => Disparar(AdicionarPastaAsync());
-
-    private async Task AdicionarPastaAsync()
-    {
-        var pasta = await SelecionadorParaWinUi.SelecionarPastaAsync(_janela.AppWindow.Id, Textos.Obter("EscolherPasta"));
-        if (pasta is not null)
-        {
-            await AdicionarAoFimAsync([pasta.Path]);
-        }
-    }
 
     private void mfiEmbaralhar_Click(object sender, RoutedEventArgs e) =>
         Disparar(ReordenarAsync(_fila.SortearOrdem, rolarParaAtual: false));
@@ -336,7 +313,7 @@ public sealed partial class JanelaPrincipal : Window
         // nothing.
         if (ItemDoElemento(e.OriginalSource as DependencyObject) is { } item)
         {
-            Disparar(TocarAsync(item, reproduzir: true));
+            Disparar(TocarAsync(item, iniciar: true));
         }
     }
 
@@ -418,7 +395,7 @@ public sealed partial class JanelaPrincipal : Window
     {
         if (lvwFila.SelectedItems.Count == 1 && lvwFila.SelectedItems[0] is ItemFila item)
         {
-            Disparar(TocarAsync(item, reproduzir: true));
+            Disparar(TocarAsync(item, iniciar: true));
         }
     }
 
@@ -557,6 +534,27 @@ public sealed partial class JanelaPrincipal : Window
             // The search is depth-first: a child's whole subtree is searched before that child's
             // later siblings.
             if (ProcurarDescendente(filho, nome) is { } achado)
+            {
+                return achado;
+            }
+        }
+
+        return null;
+    }
+
+    /// <summary>Primeiro descendente do tipo dado; `null` se o template ainda não o materializou.</summary>
+    private static T? ProcurarDescendentePorTipo<T>(DependencyObject raiz) where T : DependencyObject
+    {
+        for (var i = 0; i < VisualTreeHelper.GetChildrenCount(raiz); i++)
+        {
+            var filho = VisualTreeHelper.GetChild(raiz, i);
+            if (filho is T elemento)
+            {
+                return elemento;
+            }
+
+            // Depth-first, as in ProcurarDescendente.
+            if (ProcurarDescendentePorTipo<T>(filho) is { } achado)
             {
                 return achado;
             }

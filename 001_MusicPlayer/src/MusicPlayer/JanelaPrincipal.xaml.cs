@@ -142,57 +142,13 @@ namespace MusicPlayer
                 return;
             }
 
-            var novas = await PedirTagsAsync(item, tags);
+            var novas = await MostrarEdicaoTagsAsync(item, tags);
             if (novas is null || novas == tags)
                 return;
 
             var erro = await GravarTagsAsync(item, novas);
             if (erro is not null)
                 MostrarAviso(Textos.Formatar("ErroSalvarMetadados", item.NomeArquivo, erro), InfoBarSeverity.Warning);
-        }
-
-        /// <summary>
-        /// Builds the edit dialog and returns the new tags, or null when the dialog closes without
-        /// a valid save. The TaskCompletionSource is completed by whichever handler runs first.
-        /// </summary>
-        private async Task<TagsMusica?> PedirTagsAsync(ItemFila item, TagsMusica tags)
-        {
-            var conteudo = new StackPanel { Spacing = Dimensionamento.EmPixels(Dimensionamento.ME), Width = Dimensionamento.AjustarLarguraDoDialogo(480) };
-            var titulo = CriarCampoTexto("Titulo", tags.Titulo);
-            var artista = CriarCampoTexto("Artista", tags.Artista);
-            var album = CriarCampoTexto("Album", tags.Album);
-            var generos = CriarCampoTexto("Genero", tags.Generos);
-            var ano = CriarCampoNumero("Ano", tags.Ano, 9999);
-            var numeroFaixa = CriarCampoNumero("NumeroFaixa", tags.NumeroFaixa, 999);
-
-            conteudo.Children.Add(titulo);
-            conteudo.Children.Add(artista);
-            conteudo.Children.Add(album);
-            conteudo.Children.Add(generos);
-            conteudo.Children.Add(ano);
-            conteudo.Children.Add(numeroFaixa);
-
-            var resultado = new TaskCompletionSource<TagsMusica?>();
-            var dialogo = CriarDialogo(item.NomeArquivo, conteudo);
-            var salvar = AdicionarBotaoTexto(dialogo, Textos.Obter("Salvar"));
-            salvar.Click += delegate(ContentDialog s, ContentDialogButtonClickEventArgs args)
-            {
-                // When PodeSerSalvoComo rejects the values, setting Cancel keeps the dialog open
-                // so the user can correct them.
-                if (!tags.PodeSerSalvoComo(titulo.Text, artista.Text, album.Text, generos.Text, ValorNumero(ano), ValorNumero(numeroFaixa)))
-                {
-                    args.Cancel = true;
-                    return;
-                }
-                // Text fields are trimmed before being stored, so " Song " is saved as "Song".
-                resultado.TrySetResult(new TagsMusica(titulo.Text.Trim(), artista.Text.Trim(), album.Text.Trim(), ValorNumero(ano), ValorNumero(numeroFaixa), generos.Text.Trim()));
-            };
-            AdicionarBotaoTexto(dialogo, Textos.Obter("Cancelar"));
-            // Closing always tries to set null, but TrySetResult has no effect once Save has
-            // already set the tags, so a save is never overwritten.
-            dialogo.Closed += delegate { resultado.TrySetResult(null); };
-            await ConcluirDialogoAsync(dialogo, resultado);
-            return await resultado.Task;
         }
 
         private static TextBox CriarCampoTexto(string chaveRotulo, string valor)
@@ -511,7 +467,7 @@ namespace MusicPlayer
             {
                 var itens = _fila.Itens;
                 var indice = itens.IndexOf(item);
-                _fila.Remover(item);
+                _fila.Remover([item]);
                 itens = _fila.Itens;
                 if (itens.Count > 0)
                 {
@@ -560,7 +516,7 @@ namespace MusicPlayer
                 _player.Source = _fonteAtual;
                 _ocioso = false;
                 // The cover is shown only when the loaded item is still the queue's current one.
-                await ExibirCapaAsync(item == _fila.Atual ? _capaAtual : null);
+                await DefinirCapaAssinc(item == _fila.Atual ? _capaAtual : null);
                 ExibirTocandoAgora(_fila.Atual);
                 AtualizarPosicao();
             }
@@ -679,7 +635,7 @@ namespace MusicPlayer
             _ocioso = true;
             sldPosicao.IsEnabled = false;
             ExibirTocandoAgora(null);
-            _ = ExibirCapaAsync(null);
+            _ = DefinirCapaAssinc(null);
             AtualizarPosicao();
             AtualizarBotaoTocar();
         }
@@ -735,34 +691,6 @@ namespace MusicPlayer
                 Trace.TraceWarning(ex.ToString());
                 return null;
             }
-        }
-
-        /// <summary>
-        /// Decodes the cover into one bitmap shared by the small and the enlarged image. A null
-        /// cover or a decoding failure clears both.
-        /// </summary>
-        private async Task ExibirCapaAsync(StorageItemThumbnail? capa)
-        {
-            if (capa != null)
-            {
-                try
-                {
-                    var imagem = new BitmapImage { DecodePixelType = DecodePixelType.Logical, DecodePixelWidth = 256 };
-                    // The same thumbnail stream can be displayed more than once, so it is rewound
-                    // before each decode.
-                    capa.Seek(0);
-                    await imagem.SetSourceAsync(capa);
-                    imgCapa.Source = imagem;
-                    imgCapaAmpliada.Source = imagem;
-                    return;
-                }
-                catch (Exception ex)
-                {
-                    Trace.TraceWarning(ex.ToString());
-                }
-            }
-            imgCapa.Source = null;
-            imgCapaAmpliada.Source = null;
         }
     }
 }
