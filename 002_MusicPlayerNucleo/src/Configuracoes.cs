@@ -1,9 +1,9 @@
 /*
- * Holds the user preferences with their defaults (pt-BR, volume 0.8, mute off, no repeat, playing
- * panel shown) and loads and saves them as JSON through the source-generated context, by default
- * in configuracoes.json in the app's data folder. Carregar
- * never returns null: a missing file, a literal null, unreadable text or invalid JSON each give a
- * new default instance. Salvar creates the parent folder first and ignores any failure silently.
+ * Holds the user preferences with their defaults (pt-BR, volume 80 of 100, mute off, no repeat,
+ * playing panel shown) and loads and saves them as JSON through the source-generated context, by
+ * default in configuracoes.json in the app's data folder. Carregar never returns null: a missing
+ * file, a literal null, unreadable text or invalid JSON each give a new default instance. Salvar
+ * creates the parent folder first and ignores any failure silently.
  */
 using System.IO;
 using System.Text.Json;
@@ -20,7 +20,10 @@ namespace MusicPlayer.Nucleo
         /// </summary>
         public string? Idioma { get; set; } = "pt-BR";
 
-        public double Volume { get; set; } = 0.8;
+        /// <summary>
+        /// From 0 to 100, as the volume slider shows it.
+        /// </summary>
+        public double Volume { get; set; } = 80;
 
         public bool Mudo { get; set; }
 

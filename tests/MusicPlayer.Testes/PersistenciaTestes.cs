@@ -32,7 +32,7 @@ public class PersistenciaTestes
         var padrao = new Configuracoes();
         Assert.Equal((padrao.Idioma, padrao.Volume, padrao.Mudo, padrao.ModoRepeticao, padrao.PainelTocandoVisivel),
                      (lida.Idioma, lida.Volume, lida.Mudo, lida.ModoRepeticao, lida.PainelTocandoVisivel));
-        Assert.Equal(("pt-BR", ModoRepeticao.Desligado, true), (padrao.Idioma, padrao.ModoRepeticao, padrao.PainelTocandoVisivel));
+        Assert.Equal(("pt-BR", 80d, ModoRepeticao.Desligado, true), (padrao.Idioma, padrao.Volume, padrao.ModoRepeticao, padrao.PainelTocandoVisivel));
     }
 
     [Fact]

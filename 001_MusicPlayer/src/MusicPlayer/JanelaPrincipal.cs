@@ -604,7 +604,7 @@ public sealed partial class JanelaPrincipal : Window
 
             // Drag reordering is allowed only while the full queue is bound, never on the filtered
             // subset.
-            lvwFila.CanReorderItems = lvwFila.CanDragItems = true;
+            lvwFila.CanReorderItems = lvwFila.CanDragItems = lvwFila.AllowDrop = true;
         }
         else
         {
@@ -619,7 +619,7 @@ public sealed partial class JanelaPrincipal : Window
                 lvwFila.ItemsSource = _itensFiltrados;
             }
 
-            lvwFila.CanReorderItems = lvwFila.CanDragItems = false;
+            lvwFila.CanReorderItems = lvwFila.CanDragItems = lvwFila.AllowDrop = false;
         }
 
         AtualizarResumoFila();

@@ -500,7 +500,7 @@ namespace MusicPlayer
                     return;
                 }
 
-                var capa = await ObterCapaAsync(arquivo);
+                var capa = await ObterMiniaturaAsync(arquivo);
                 if (versao != _versaoCarga)
                 {
                     source.Dispose();
@@ -509,6 +509,8 @@ namespace MusicPlayer
                 }
 
                 _tocarAoAbrir = iniciar;
+                // Only the load that wins the version checks makes its item the current one.
+                _fila.DefinirAtual(item);
                 TrocarFonte(source, capa);
                 // Position is reset before the new source is attached; the pending position is
                 // applied later, when the media opens.
