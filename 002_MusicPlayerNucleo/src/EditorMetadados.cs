@@ -3,8 +3,9 @@
  * artist and title from the file name. LerAsync opens the file as a StorageFile, reads its music
  * properties and maps them into a TagsMusica, returning null instead of throwing when the file
  * cannot be read. SalvarAsync writes them back the same way and returns the error text instead of
- * throwing, after retrying a file that another program holds. SugerirPeloNome is a separate step with no file access that callers can apply to
- * those tags afterwards. PodeEditar only checks the path's extension against a fixed set.
+ * throwing, after retrying a file that another program holds. SugerirPeloNome is a separate step
+ * with no file access that callers can apply to those tags afterwards. PodeEditar only checks the
+ * path's extension against a fixed set.
  */
 using System.Runtime.InteropServices;
 using Windows.Storage;

@@ -25,8 +25,7 @@ public static class Programa
         var principal = AppInstance.FindOrRegisterForKey(ChaveInstancia);
         if (!principal.IsCurrent)
         {
-            // The wait happens off the STA main thread's own calls, so the redirection cannot
-            // deadlock on it.
+            // The redirection runs on a pool thread; the STA main thread only waits for it.
             var ativacao = AppInstance.GetCurrent().GetActivatedEventArgs();
             Task.Run(() => principal.RedirectActivationToAsync(ativacao).AsTask()).Wait();
             return;
