@@ -541,7 +541,7 @@ namespace MusicPlayer
         private void Player_MediaOpened()
         {
             _falhasSeguidas = 0;
-            sldPosicao.IsEnabled = true;
+            sldPosicao.IsEnabled = btnAnterior.IsEnabled = btnProximo.IsEnabled = true;
             if (_posicaoPendente is { } posicao && posicao < _player.PlaybackSession.NaturalDuration)
                 _player.PlaybackSession.Position = posicao;
             _posicaoPendente = null;
@@ -635,7 +635,7 @@ namespace MusicPlayer
             _player.Source = null;
             TrocarFonte(null, null);
             _ocioso = true;
-            sldPosicao.IsEnabled = false;
+            sldPosicao.IsEnabled = btnAnterior.IsEnabled = btnProximo.IsEnabled = false;
             ExibirTocandoAgora(null);
             _ = DefinirCapaAssinc(null);
             AtualizarPosicao();
