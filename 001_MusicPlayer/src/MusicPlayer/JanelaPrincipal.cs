@@ -521,40 +521,26 @@ public sealed partial class JanelaPrincipal : Window
     }
 
     /// <summary>Primeiro descendente com o `x:Name` dado; `null` se o template ainda não o materializou.</summary>
-    private static FrameworkElement? ProcurarDescendente(DependencyObject raiz, string nome)
+    private static FrameworkElement? ProcurarDescendente(DependencyObject raiz, string nome) =>
+        ProcurarDescendente(raiz, filho => filho is FrameworkElement elemento && elemento.Name == nome) as FrameworkElement;
+
+    /// <summary>Primeiro descendente do tipo dado; `null` se o template ainda não o materializou.</summary>
+    private static T? ProcurarDescendentePorTipo<T>(DependencyObject raiz) where T : DependencyObject =>
+        ProcurarDescendente(raiz, filho => filho is T) as T;
+
+    private static DependencyObject? ProcurarDescendente(DependencyObject raiz, Func<DependencyObject, bool> procurado)
     {
         for (var i = 0; i < Microsoft.UI.Xaml.Media.VisualTreeHelper.GetChildrenCount(raiz); i++)
         {
             var filho = Microsoft.UI.Xaml.Media.VisualTreeHelper.GetChild(raiz, i);
-            if (filho is FrameworkElement elemento && elemento.Name == nome)
+            if (procurado(filho))
             {
-                return elemento;
+                return filho;
             }
 
             // The search is depth-first: a child's whole subtree is searched before that child's
             // later siblings.
-            if (ProcurarDescendente(filho, nome) is { } achado)
-            {
-                return achado;
-            }
-        }
-
-        return null;
-    }
-
-    /// <summary>Primeiro descendente do tipo dado; `null` se o template ainda não o materializou.</summary>
-    private static T? ProcurarDescendentePorTipo<T>(DependencyObject raiz) where T : DependencyObject
-    {
-        for (var i = 0; i < VisualTreeHelper.GetChildrenCount(raiz); i++)
-        {
-            var filho = VisualTreeHelper.GetChild(raiz, i);
-            if (filho is T elemento)
-            {
-                return elemento;
-            }
-
-            // Depth-first, as in ProcurarDescendente.
-            if (ProcurarDescendentePorTipo<T>(filho) is { } achado)
+            if (ProcurarDescendente(filho, procurado) is { } achado)
             {
                 return achado;
             }
