@@ -350,7 +350,7 @@ public sealed partial class JanelaPrincipal : Window
     {
         if (_atualizandoVolume || _player is null)
             return;
-        _player.Volume = e.NewValue / LarguraMusicaAtualSoTextos;
+        _player.Volume = e.NewValue / 100.0;
         if (_player.IsMuted && e.NewValue > 0)
             _player.IsMuted = false;
         AtualizarBotaoVolume();

@@ -97,9 +97,11 @@ namespace MusicPlayer
             }
             catch (Exception erro)
             {
-                // A decode failure is logged and the cover cleared, so no outdated image remains.
+                // A decode failure is logged and the cover cleared, so no outdated image remains,
+                // unless a newer cover has become current meanwhile.
                 Trace.TraceWarning(erro.Message);
-                MostrarImagemCapa(null);
+                if (ReferenceEquals(capa, _capaAtual))
+                    MostrarImagemCapa(null);
             }
         }
 

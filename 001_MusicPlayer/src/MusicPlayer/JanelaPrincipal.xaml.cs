@@ -488,11 +488,12 @@ namespace MusicPlayer
             _arrastandoPosicao = false;
             _posicaoPendente = posicao;
             StorageFile? arquivo = null;
+            MediaSource? source = null;
             var erro = string.Empty;
             try
             {
                 arquivo = await StorageFile.GetFileFromPathAsync(item.Caminho);
-                var source = MediaSource.CreateFromStorageFile(arquivo);
+                source = MediaSource.CreateFromStorageFile(arquivo);
                 await source.OpenAsync();
                 if (versao != _versaoCarga)
                 {
@@ -525,6 +526,9 @@ namespace MusicPlayer
             catch (Exception ex)
             {
                 Trace.TraceWarning("Falha ao abrir " + item.Caminho + ": " + ex.Message);
+                // A source that never became the current one is released here.
+                if (source != _fonteAtual)
+                    source?.Dispose();
                 erro = Textos.Formatar("ErroReproduzir", item.NomeArquivo);
             }
             // The error is shown only if this load was not superseded, so a stale failure never
