@@ -216,7 +216,7 @@ namespace MusicPlayer
             numeros.Children.Add(nmbFaixa);
             numeros.Children.Add(nmbAno);
 
-            var conteudo = new StackPanel { Width = 420, Spacing = 12 };
+            var conteudo = new StackPanel { Width = LarguraDialogoMetadados, Spacing = 12 };
             conteudo.Children.Add(new TextBlock
             {
                 Text = item.NomeArquivo,

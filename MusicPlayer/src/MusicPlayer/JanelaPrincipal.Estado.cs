@@ -63,7 +63,7 @@ public sealed partial class JanelaPrincipal : Window
         var atual = _fila.Atual;
         // With no current track, the plain application name is used.
         var titulo = atual is not null
-            ? atual.Titulo + " — Music Player"
+            ? atual.Titulo + " — " + NomeAplicativo
             : NomeAplicativo;
 
         Title = titulo;

@@ -255,7 +255,7 @@ public sealed partial class JanelaPrincipal : Window
     {
         // The glyph is swapped whether or not the rotation runs, so a user who disabled animations
         // still sees a static busy icon.
-        fntOrdenar.Glyph = "\uE895";
+        fntOrdenar.Glyph = GlifoReordenando;
         if (!new UISettings().AnimationsEnabled)
         {
             // Reduzir animações no Windows deve deixar o ícone parado.
@@ -288,7 +288,7 @@ public sealed partial class JanelaPrincipal : Window
         // Stopping the animation alone could leave the icon at an angle, so the angle is reset to
         // 0.
         visual.RotationAngleInDegrees = 0;
-        fntOrdenar.Glyph = "\uE8CB";
+        fntOrdenar.Glyph = GlifoOrdenar;
     }
 
     private void abbLimparFila_Click(object sender, RoutedEventArgs e) => Disparar(LimparFilaAsync());

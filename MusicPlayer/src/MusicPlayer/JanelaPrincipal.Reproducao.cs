@@ -384,7 +384,7 @@ namespace MusicPlayer
 
             // Refreshes the position display four times a second for as long as the window runs.
             _temporizadorPosicao = _filaInterface.CreateTimer();
-            _temporizadorPosicao.Interval = TimeSpan.FromMilliseconds(250);
+            _temporizadorPosicao.Interval = TimeSpan.FromMilliseconds(IntervaloPosicaoMs);
             _temporizadorPosicao.IsRepeating = true;
             _temporizadorPosicao.Tick += delegate { AtualizarPosicao(); };
             _temporizadorPosicao.Start();

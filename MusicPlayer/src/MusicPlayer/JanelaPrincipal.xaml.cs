@@ -61,7 +61,7 @@ public sealed partial class JanelaPrincipal : Window
     /// Context-menu items for queue rows are built in code with their icons; their text is not set
     /// here.
     /// </summary>
-    private readonly MenuFlyoutItem _mfiTocar = new() { Icon = new FontIcon { Glyph = "\uE768" } };
+    private readonly MenuFlyoutItem _mfiTocar = new() { Icon = new FontIcon { Glyph = GlifoTocar } };
     private readonly MenuFlyoutItem _mfiRemover = new() { Icon = new FontIcon { Glyph = "\uE74D" } };
     private readonly MenuFlyoutItem _mfiAbrirLocal = new() { Icon = new FontIcon { Glyph = "\uE838" } };
     private readonly MenuFlyoutItem _mfiEditarMetadados = new() { Icon = new FontIcon { Glyph = "\uE70F" } };
@@ -145,11 +145,11 @@ public sealed partial class JanelaPrincipal : Window
         // becomes 1500×960 with a 630×720 minimum. Without a XamlRoot the scale falls back to 1.
         var escala = grdRaiz.XamlRoot?.RasterizationScale ?? 1;
         AppWindow.Resize(new Windows.Graphics.SizeInt32(
-            (int)(1000 * escala), (int)(640 * escala)));
+            (int)(LarguraInicial * escala), (int)(AlturaInicial * escala)));
         if (AppWindow.Presenter is OverlappedPresenter presenter)
         {
-            presenter.PreferredMinimumWidth = (int)(420 * escala);
-            presenter.PreferredMinimumHeight = (int)(480 * escala);
+            presenter.PreferredMinimumWidth = (int)(LarguraMinima * escala);
+            presenter.PreferredMinimumHeight = (int)(AlturaMinima * escala);
         }
     }
 
@@ -363,13 +363,13 @@ public sealed partial class JanelaPrincipal : Window
         // play already shows the pause state.
         var tocando = estado is MediaPlaybackState.Buffering or MediaPlaybackState.Playing
             || (estado == MediaPlaybackState.Opening && _tocarAoAbrir);
-        fntTocarPausar.Glyph = tocando ? "\uE769" : "\uE768";
+        fntTocarPausar.Glyph = tocando ? GlifoPausar : GlifoTocar;
         DefinirDica(btnTocarPausar, Textos.Obter(tocando ? "PausarDica" : "TocarDica"));
     }
 
     private void AtualizarBotaoRepetir()
     {
-        fntRepetir.Glyph = _fila.ModoRepeticao == ModoRepeticao.Uma ? "\uE8ED" : "\uE8EE";
+        fntRepetir.Glyph = _fila.ModoRepeticao == ModoRepeticao.Uma ? GlifoRepetirUma : GlifoRepetirTodas;
         fntRepetir.Opacity = _fila.ModoRepeticao == ModoRepeticao.Desligado ? 0.45 : 1;
         DefinirDica(btnRepetir, Textos.Obter(_fila.ModoRepeticao switch
         {
@@ -384,8 +384,8 @@ public sealed partial class JanelaPrincipal : Window
         // The speaker shows silent either when muted or when the slider sits at zero. The mute
         // button reflects only the mute flag. The tooltip rounds, so 37.6 reads as 38.
         var semSom = _player.IsMuted || sldVolume.Value <= 0;
-        fntVolume.Glyph = semSom ? "\uE74F" : "\uE767";
-        fntMudo.Glyph = _player.IsMuted ? "\uE767" : "\uE74F";
+        fntVolume.Glyph = semSom ? GlifoMudo : GlifoVolume;
+        fntMudo.Glyph = _player.IsMuted ? GlifoVolume : GlifoMudo;
         DefinirDica(btnVolume, Textos.Formatar("VolumeDica", (int)Math.Round(sldVolume.Value)));
         DefinirDica(btnMudo, Textos.Obter(_player.IsMuted ? "ReativarSomDica" : "MudoDica"));
     }
@@ -436,7 +436,7 @@ public sealed partial class JanelaPrincipal : Window
         // as the bottom.
         if (propriedades.MouseWheelDelta > 0 && _rolagemFila.VerticalOffset <= 0)
             direcao = 1;
-        else if (propriedades.MouseWheelDelta < 0 && _rolagemFila.VerticalOffset >= _rolagemFila.ScrollableHeight - 0.5)
+        else if (propriedades.MouseWheelDelta < 0 && _rolagemFila.VerticalOffset >= _rolagemFila.ScrollableHeight - ToleranciaFimRolagem)
             direcao = -1;
         else
             return;
@@ -474,7 +474,7 @@ public sealed partial class JanelaPrincipal : Window
         brdTocando.Visibility = _painelTocandoVisivel
             ? Visibility.Visible : Visibility.Collapsed;
         // Spacing drops to zero when the panel is hidden, so no gap is left where it was.
-        grdCorpo.ColumnSpacing = grdCorpo.RowSpacing = _painelTocandoVisivel ? 8 : 0;
+        grdCorpo.ColumnSpacing = grdCorpo.RowSpacing = _painelTocandoVisivel ? EspacoEntrePaineis : 0;
         // The column width is only touched outside stacked mode, where AplicarLayout has already
         // given that column the full star width.
         if (_layoutEmpilhado != true)
