@@ -77,10 +77,10 @@ public sealed class EstadoFila
     {
         // Only a state with no items and at least one old path is converted; each path becomes a
         // MusicaSalva with only its path filled in, and index and position carry over.
-        if (estado is { Itens.Count: 0, Arquivos: [_, ..] txt })
+        if (estado is { Itens.Count: 0, Arquivos: [_, ..] caminhos })
             return new EstadoFila
             {
-                Itens = txt.Select(caminho => new MusicaSalva(caminho, null, null, null, 0, null)).ToList(),
+                Itens = caminhos.Select(caminho => new MusicaSalva(caminho, null, null, null, 0, null)).ToList(),
                 IndiceAtual = estado.IndiceAtual,
                 PosicaoSegundos = estado.PosicaoSegundos
             };

@@ -84,7 +84,7 @@ public static class LeitorMetadados
     {
         try
         {
-            var arquivosDaPasta = await StorageFolder.GetFolderFromPathAsync(pasta).AsTask().ConfigureAwait(false);
+            var pastaArmazenamento = await StorageFolder.GetFolderFromPathAsync(pasta).AsTask().ConfigureAwait(false);
             // Searches all subfolders, keeps only file types listed in FormatosAudio.Extensoes,
             // and uses the Windows index when it is available.
             var opcoes = new QueryOptions(CommonFileQuery.DefaultQuery, FormatosAudio.Extensoes)
@@ -95,7 +95,7 @@ public static class LeitorMetadados
             // Asks the query to prefetch music properties along with each file, ahead of the
             // per-file GetMusicPropertiesAsync calls.
             opcoes.SetPropertyPrefetch(PropertyPrefetchOptions.MusicProperties, []);
-            return arquivosDaPasta.CreateFileQueryWithOptions(opcoes);
+            return pastaArmazenamento.CreateFileQueryWithOptions(opcoes);
         }
         catch (Exception ex) when (EhFalhaDeLeitura(ex))
         {
@@ -143,11 +143,11 @@ public static class LeitorMetadados
         while (true)
         {
             var pagina = await ObterPaginaAsync(consulta, inicio).ConfigureAwait(false);
-            foreach (var storage in pagina)
+            foreach (var arquivo in pagina)
             {
                 // A file that fails to read yields nothing, and the loop moves on to the next file
                 // in the page.
-                if (await LerArquivoSemFalharAsync(storage).ConfigureAwait(false) is { } metadados)
+                if (await LerArquivoSemFalharAsync(arquivo).ConfigureAwait(false) is { } metadados)
                 {
                     yield return metadados;
                 }

@@ -618,10 +618,10 @@ public sealed partial class JanelaPrincipal : Window
         // wanted are removed. Then each position is corrected by moving or inserting items. For
         // [A, B, C] and a wanted [C, A], B is removed to give [A, C], then C moves from 1 to 0 to
         // give [C, A], and A already matches.
-        var fila = desejados.ToHashSet();
+        var conjuntoDesejados = desejados.ToHashSet();
         for (var i = _itensFiltrados.Count - 1; i >= 0; i--)
         {
-            if (!fila.Contains(_itensFiltrados[i]))
+            if (!conjuntoDesejados.Contains(_itensFiltrados[i]))
             {
                 _itensFiltrados.RemoveAt(i);
             }

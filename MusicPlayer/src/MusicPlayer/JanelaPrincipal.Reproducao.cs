@@ -519,7 +519,7 @@ namespace MusicPlayer
                 _player.Source = _fonteAtual;
                 _ocioso = false;
                 // The cover is shown only when the loaded item is still the queue's current one.
-                await DefinirCapaAssinc(item == _fila.Atual ? _capaAtual : null);
+                await DefinirCapaAsync(item == _fila.Atual ? _capaAtual : null);
                 ExibirTocandoAgora(_fila.Atual);
                 AtualizarPosicao();
             }
@@ -641,7 +641,7 @@ namespace MusicPlayer
             _ocioso = true;
             sldPosicao.IsEnabled = btnAnterior.IsEnabled = btnProximo.IsEnabled = false;
             ExibirTocandoAgora(null);
-            _ = DefinirCapaAssinc(null);
+            _ = DefinirCapaAsync(null);
             AtualizarPosicao();
             AtualizarBotaoTocar();
         }

@@ -68,7 +68,7 @@ namespace MusicPlayer
 
         #region -------- Capa
 
-        private async Task DefinirCapaAssinc(StorageItemThumbnail? capa)
+        private async Task DefinirCapaAsync(StorageItemThumbnail? capa)
         {
             // A null thumbnail clears the displayed cover instead of leaving the previous one.
             if (capa is null)
