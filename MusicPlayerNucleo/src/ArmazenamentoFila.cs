@@ -5,10 +5,7 @@
  * queue". Salvar deletes the file rather than writing a null state or an empty queue. Every
  * file-system or serialization error is swallowed, so neither method throws to its caller.
  */
-using System.Collections.Generic;
-using System.IO;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 
 namespace MusicPlayer.Nucleo
 {

@@ -5,7 +5,6 @@
  * file, a literal null, unreadable text or invalid JSON each give a new default instance. Salvar
  * creates the parent folder first and ignores any failure silently.
  */
-using System.IO;
 using System.Text.Json;
 
 namespace MusicPlayer.Nucleo

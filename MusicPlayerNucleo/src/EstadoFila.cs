@@ -5,7 +5,6 @@
  * upgrade a file that only held a list of paths. Load and save both log I/O and JSON errors
  * instead of throwing, so a missing or damaged file yields an empty queue.
  */
-using System.IO;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 

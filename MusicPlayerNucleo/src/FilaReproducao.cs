@@ -7,7 +7,6 @@
  */
 using System.Collections.ObjectModel;
 using System.Globalization;
-using System.IO;
 using System.Security.Cryptography;
 
 namespace MusicPlayer.Nucleo;

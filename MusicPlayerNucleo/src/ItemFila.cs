@@ -5,9 +5,6 @@
  * and duration also notify the derived PrefixoSubtitulo and DuracaoTexto, so bound views refresh
  * both.
  */
-using System;
-using System.IO;
-using System.Linq;
 using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace MusicPlayer.Nucleo;

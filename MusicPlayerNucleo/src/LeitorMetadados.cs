@@ -6,12 +6,8 @@
  * pulls it in pages of TamanhoPaginaPasta, and yields each file as soon as it is read. A failure
  * at any stage ends only that stage, with null or an empty page, instead of throwing.
  */
-using System;
-using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.Runtime.InteropServices;
-using System.Threading.Tasks;
 using global::Windows.Storage;
 using global::Windows.Storage.FileProperties;
 using global::Windows.Storage.Search;

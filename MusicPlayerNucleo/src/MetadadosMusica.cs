@@ -1,8 +1,6 @@
 /*
  * Carries the tags read for one track from LeitorMetadados to ItemFila.AplicarMetadados.
  */
-using System;
-
 namespace MusicPlayer.Nucleo;
 
 public sealed record MetadadosMusica(

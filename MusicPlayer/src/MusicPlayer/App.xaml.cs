@@ -7,18 +7,7 @@
  * exists, shown instead of ending the process.
  */
 using Microsoft.UI.Dispatching;
-using Microsoft.UI.Xaml;
-using Microsoft.UI.Xaml.Markup;
 using MusicPlayer.Nucleo;
-using System;
-using System.Diagnostics;
-using System.Runtime.InteropServices.Marshalling;
-using System.Runtime.InteropServices;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using Windows.ApplicationModel.Activation;
-using WinRT;
 
 
 namespace MusicPlayer

@@ -8,24 +8,12 @@
  * completed reads into one refresh of the queue's summary and loading state.
  */
 using Windows.ApplicationModel.DataTransfer;
-using Windows.Graphics;
-using Windows.Storage;
 using Windows.Storage.FileProperties;
-using Microsoft.UI.Input;
-using Microsoft.UI;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
-using Microsoft.UI.Xaml.Controls.Primitives;
-using Microsoft.UI.Xaml.Input;
-using Microsoft.UI.Xaml.Media;
-using Microsoft.UI.Xaml.Media.Animation;
-using Microsoft.UI.Xaml.Media.Imaging;
-using Microsoft.UI.Text;
 using MusicPlayer.Nucleo;
-using Windows.Foundation;
-using Windows.Media;
 using Windows.Media.Core;
 using Windows.Media.Playback;
 

@@ -6,44 +6,20 @@
  * content first and then pass through the shared _filaDialogos gate, waiting before they are
  * created and releasing in a finally block.
  */
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
-using Windows.Foundation;
-using Windows.Foundation.Metadata;
-using Windows.UI.Text;
-using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Documents;
-using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
-using Nucleo=MusicPlayer.Nucleo;
 using System.Diagnostics;
 using System.Globalization;
-using System.Linq;
-using System.Numerics;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
-using System.Text.Json;
-using System.Threading.Channels;
 using Windows.ApplicationModel.DataTransfer;
-using Windows.Foundation.Collections;
-using Windows.Media;
-using Windows.Media.Playback;
 using Windows.Storage;
-using Windows.Storage.Pickers;
 using Windows.Storage.FileProperties;
-using Windows.System;
-using Windows.UI;
-using SystemFile = System.IO.File;
-using MediaPlayer=Windows.Media.Playback.MediaPlayer;
-using SystemEnvironment= System.Environment;
-using SystemPath= System.IO.Path;
-using Microsoft.Windows.ApplicationModel.Resources;
-using WinRT.Interop;
-using WinRT;
+using SystemEnvironment = System.Environment;
+using SystemPath = System.IO.Path;
 
 namespace MusicPlayer
 {

@@ -4,25 +4,9 @@
  * position before stopping playback and the timers. Disparar lets other handlers start a task
  * without awaiting it, while still logging and showing any failure.
  */
-using System;
-using System.Linq;
-using System.Numerics;
-using System.Threading.Tasks;
-
 using MusicPlayer.Nucleo;
-
-using WinRT.Interop;
-
-using Microsoft.UI;
-using Microsoft.UI.Dispatching;
-using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
-using Microsoft.UI.Xaml.Controls.Primitives;
-using Microsoft.UI.Xaml.Input;
-using Microsoft.UI.Xaml.Media;
-using Microsoft.UI.Xaml.Media.Animation;
-using Microsoft.Windows.Storage.Pickers;
 
 namespace MusicPlayer;
 

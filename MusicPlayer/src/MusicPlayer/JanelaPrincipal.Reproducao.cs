@@ -7,30 +7,16 @@
  * position first. The current MediaSource and cover thumbnail are owned through TrocarFonte, which
  * disposes whatever it replaces.
  */
-using System;
-using System.IO;
-using System.Linq;
-using System.Threading.Tasks;
-using System.Runtime.InteropServices.WindowsRuntime;
 using System.Diagnostics;
-using Microsoft.UI;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Automation;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
-using Microsoft.UI.Xaml.Media;
-using Microsoft.UI.Xaml.Media.Imaging;
 using MusicPlayer.Nucleo;
-using Windows.Foundation;
-using Windows.Graphics;
 using Windows.Media.Core;
 using Windows.Media.Playback;
 using Windows.Storage;
 using Windows.Storage.FileProperties;
-using Windows.Storage.Streams;
-using Windows.System;
-using Windows.UI;
-using WinRT.Interop;
 
 namespace MusicPlayer
 {

@@ -6,22 +6,11 @@
  * run InitializeComponent, load the settings and wire the handlers before grdRaiz's Loaded event,
  * which sizes the window and then restores the saved queue before handling files passed at launch.
  */
-using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Diagnostics;
-using System.IO;
-using System.Linq;
 using System.Numerics;
 using System.Reflection;
-using System.Runtime.InteropServices;
-using System.Text.Json;
-using System.Threading;
-using System.Threading.Tasks;
-using Microsoft.UI;
-using Microsoft.UI.Composition;
-using Microsoft.UI.Input;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Automation;
@@ -32,15 +21,9 @@ using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Markup;
 using Microsoft.UI.Xaml.Media.Imaging;
-using Microsoft.UI.Xaml.Navigation;
-using Microsoft.Windows.Storage.Pickers;
 using MusicPlayer.Nucleo;
 using Windows.ApplicationModel.DataTransfer;
-using Windows.Foundation;
-using Windows.Media;
 using Windows.Media.Playback;
-using Windows.Storage;
-using Windows.Storage.Pickers;
 using Windows.System;
 using Windows.UI.ViewManagement;
 
