@@ -8,9 +8,9 @@
  */
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using global::Windows.Storage;
-using global::Windows.Storage.FileProperties;
-using global::Windows.Storage.Search;
+using Windows.Storage;
+using Windows.Storage.FileProperties;
+using Windows.Storage.Search;
 
 namespace MusicPlayer.Nucleo;
 

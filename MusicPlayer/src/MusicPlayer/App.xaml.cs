@@ -7,6 +7,7 @@
  * exists, shown instead of ending the process.
  */
 using Microsoft.UI.Dispatching;
+using Microsoft.UI.Xaml;
 using MusicPlayer.Nucleo;
 
 
@@ -15,7 +16,7 @@ namespace MusicPlayer
     /// <summary>
     /// Provides application-specific behavior to supplement the default Application class.
     /// </summary>
-    public partial class App : global::Microsoft.UI.Xaml.Application
+    public partial class App : Application
     {
         /// <summary>
         /// Set in the constructor so the static ReceberAtivacao can reach the app; calls made
@@ -27,7 +28,7 @@ namespace MusicPlayer
         /// Captured on the constructing thread, so _janela and _ativacoesPendentes are only touched
         /// there and the list needs no lock.
         /// </summary>
-        readonly global::Microsoft.UI.Dispatching.DispatcherQueue _filaInterface;
+        readonly DispatcherQueue _filaInterface;
         JanelaPrincipal? _janela;
         readonly List<ArgumentosAtivacao> _ativacoesPendentes = [];
 
@@ -58,7 +59,7 @@ namespace MusicPlayer
         /// Invoked when the application is launched.
         /// </summary>
         /// <param name="args">Details about the launch request and process.</param>
-        protected override void OnLaunched(Microsoft.UI.Xaml.LaunchActivatedEventArgs args)
+        protected override void OnLaunched(LaunchActivatedEventArgs args)
         {
             // Repassa os argumentos da linha de comando para JanelaPrincipal
             // e pula o exe path em Args[0].
@@ -94,11 +95,11 @@ namespace MusicPlayer
         public static void DefinirIdiomaDoWinUI(string idioma)
         {
             // A failure here is only traced, and startup continues.
-            try { global::Microsoft.Windows.Globalization.ApplicationLanguages.PrimaryLanguageOverride = idioma; }
+            try { Microsoft.Windows.Globalization.ApplicationLanguages.PrimaryLanguageOverride = idioma; }
             catch (Exception e) { System.Diagnostics.Trace.TraceError(e.ToString()); }
         }
 
-        private void App_UnhandledException(object sender, global::Microsoft.UI.Xaml.UnhandledExceptionEventArgs e)
+        private void App_UnhandledException(object sender, Microsoft.UI.Xaml.UnhandledExceptionEventArgs e)
         {
             RegistroErros.Gravar("Application.UnhandledException", e.Exception);
             // Antes da janela existir (erro no OnLaunched/construtor), deixa WinUI
@@ -108,5 +109,5 @@ namespace MusicPlayer
             e.Handled = true;
             _janela.MostrarErroInesperado(e.Exception);
         }
-    };
+    }
 }

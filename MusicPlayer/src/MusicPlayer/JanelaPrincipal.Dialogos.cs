@@ -9,7 +9,9 @@
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Documents;
+using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
+using MusicPlayer.Nucleo;
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
@@ -18,8 +20,6 @@ using System.Text;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Storage;
 using Windows.Storage.FileProperties;
-using SystemEnvironment = System.Environment;
-using SystemPath = System.IO.Path;
 
 namespace MusicPlayer
 {
@@ -43,10 +43,10 @@ namespace MusicPlayer
                 (Textos.Obter("SobreArquitetura"), RuntimeInformation.ProcessArchitecture.ToString()),
                 (".NET", RuntimeInformation.FrameworkDescription),
                 ("Windows App SDK", VersaoWindowsAppSdk()),
-                ("Windows", SystemEnvironment.OSVersion.Version.ToString()),
-                (Textos.Obter("SobreFormatos"), string.Join(' ', Nucleo.FormatosAudio.Extensoes)),
-                (Textos.Obter("SobreInstaladoEm"), SystemPath.TrimEndingDirectorySeparator(AppContext.BaseDirectory)),
-                (Textos.Obter("SobreDados"), Nucleo.PastasAplicativo.Dados),
+                ("Windows", Environment.OSVersion.Version.ToString()),
+                (Textos.Obter("SobreFormatos"), string.Join(' ', FormatosAudio.Extensoes)),
+                (Textos.Obter("SobreInstaladoEm"), Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)),
+                (Textos.Obter("SobreDados"), PastasAplicativo.Dados),
                 (Textos.Obter("SobreCodigoFonte"), UrlCodigoFonte)
             };
             var conteudo = new StackPanel { Spacing = 16 };
@@ -63,7 +63,7 @@ namespace MusicPlayer
             {
                 Text = produto,
                 VerticalAlignment = VerticalAlignment.Center,
-                Style = (Style)Microsoft.UI.Xaml.Application.Current.Resources["SubtitleTextBlockStyle"]
+                Style = (Style)Application.Current.Resources["SubtitleTextBlockStyle"]
             });
             conteudo.Children.Add(cabecalho);
             conteudo.Children.Add(new TextBlock
@@ -120,7 +120,7 @@ namespace MusicPlayer
             {
                 var rodape = CriarTextoSecundario();
                 rodape.Text = copyright;
-                rodape.Style = (Style)Microsoft.UI.Xaml.Application.Current.Resources["CaptionTextBlockStyle"];
+                rodape.Style = (Style)Application.Current.Resources["CaptionTextBlockStyle"];
                 conteudo.Children.Add(rodape);
             }
 
@@ -139,7 +139,7 @@ namespace MusicPlayer
                 var dialogo = new ContentDialog
                 {
                     XamlRoot = grdRaiz.XamlRoot,
-                    Style = (Style)Microsoft.UI.Xaml.Application.Current.Resources["DefaultContentDialogStyle"],
+                    Style = (Style)Application.Current.Resources["DefaultContentDialogStyle"],
                     RequestedTheme = grdRaiz.ActualTheme,
                     Title = Textos.Obter("Sobre"),
                     Content = new ScrollViewer { Content = conteudo },
@@ -169,11 +169,11 @@ namespace MusicPlayer
         /// Returns null when the user cancels; otherwise returns a new TagsMusica built from the
         /// edited fields.
         /// </summary>
-        private async Task<Nucleo.TagsMusica?> MostrarEdicaoTagsAsync(Nucleo.ItemFila item, Nucleo.TagsMusica tags)
+        private async Task<TagsMusica?> MostrarEdicaoTagsAsync(ItemFila item, TagsMusica tags)
         {
             // Only title and artist use the name-based suggestion, while album, track, year and
             // genre start from the existing tags unchanged.
-            var sugestao = Nucleo.EditorMetadados.SugerirPeloNome(item.Caminho, tags);
+            var sugestao = EditorMetadados.SugerirPeloNome(item.Caminho, tags);
             var txbTitulo = CriarCampoTexto("CampoTitulo", sugestao.Titulo);
             var txbArtista = CriarCampoTexto("CampoArtista", sugestao.Artista);
             var txbAlbum = CriarCampoTexto("CampoAlbum", tags.Album);
@@ -196,8 +196,8 @@ namespace MusicPlayer
             conteudo.Children.Add(new TextBlock
             {
                 Text = item.NomeArquivo,
-                Style = (Style)Microsoft.UI.Xaml.Application.Current.Resources["CaptionTextBlockStyle"],
-                Foreground = (Microsoft.UI.Xaml.Media.Brush)Microsoft.UI.Xaml.Application.Current.Resources["TextFillColorSecondaryBrush"],
+                Style = (Style)Application.Current.Resources["CaptionTextBlockStyle"],
+                Foreground = (Brush)Application.Current.Resources["TextFillColorSecondaryBrush"],
                 IsTextSelectionEnabled = true,
                 TextWrapping = TextWrapping.Wrap
             });
@@ -213,7 +213,7 @@ namespace MusicPlayer
                 var dialogo = new ContentDialog
                 {
                     XamlRoot = grdRaiz.XamlRoot,
-                    Style = (Style)Microsoft.UI.Xaml.Application.Current.Resources["DefaultContentDialogStyle"],
+                    Style = (Style)Application.Current.Resources["DefaultContentDialogStyle"],
                     RequestedTheme = grdRaiz.ActualTheme,
                     Title = Textos.Obter("EditarMetadadosTitulo"),
                     Content = conteudo,
@@ -238,7 +238,7 @@ namespace MusicPlayer
 
             // The fields are read after the gate is released, and every text is trimmed, so a
             // field holding only spaces is saved as an empty string.
-            return new Nucleo.TagsMusica(
+            return new TagsMusica(
                 txbTitulo.Text.Trim(),
                 txbArtista.Text.Trim(),
                 txbAlbum.Text.Trim(),

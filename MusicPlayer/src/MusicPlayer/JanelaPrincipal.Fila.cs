@@ -122,7 +122,7 @@ public sealed partial class JanelaPrincipal : Window
         {
             // If showing the notice fails, the error is only traced, so reporting one error cannot
             // raise a second unhandled one.
-            System.Diagnostics.Trace.TraceError(exPainel.ToString());
+            Trace.TraceError(exPainel.ToString());
         }
     }
 
@@ -320,13 +320,13 @@ public sealed partial class JanelaPrincipal : Window
     {
         switch (e.Key)
         {
-            case Windows.System.VirtualKey.Enter:
+            case VirtualKey.Enter:
                 TocarSelecionado();
                 // Marking the key as handled keeps the ListView from also acting on Enter or
                 // Delete.
                 e.Handled = true;
                 break;
-            case Windows.System.VirtualKey.Delete:
+            case VirtualKey.Delete:
                 RemoverSelecionados();
                 e.Handled = true;
                 break;
@@ -529,9 +529,9 @@ public sealed partial class JanelaPrincipal : Window
 
     private static DependencyObject? ProcurarDescendente(DependencyObject raiz, Func<DependencyObject, bool> procurado)
     {
-        for (var i = 0; i < Microsoft.UI.Xaml.Media.VisualTreeHelper.GetChildrenCount(raiz); i++)
+        for (var i = 0; i < VisualTreeHelper.GetChildrenCount(raiz); i++)
         {
-            var filho = Microsoft.UI.Xaml.Media.VisualTreeHelper.GetChild(raiz, i);
+            var filho = VisualTreeHelper.GetChild(raiz, i);
             if (procurado(filho))
             {
                 return filho;
@@ -665,7 +665,7 @@ public sealed partial class JanelaPrincipal : Window
         txtFilaVazia.Text = Textos.Obter(semResultado ? "FiltroSemResultado" : "FilaVazia");
     }
 
-    private void btnMusicaAtual_Click(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
+    private void btnMusicaAtual_Click(object sender, RoutedEventArgs e)
     {
         if (_fila.Atual is not { } atual)
         {
