@@ -65,9 +65,7 @@ public static class LeitorMetadados
     {
         try
         {
-            string caminho = arquivo.Path;
-            var metadados = await LerArquivoAsync(arquivo).ConfigureAwait(false);
-            return (caminho, metadados);
+            return (arquivo.Path, await LerArquivoAsync(arquivo).ConfigureAwait(false));
         }
         catch (Exception ex) when (EhFalhaDeLeitura(ex))
         {

@@ -454,7 +454,6 @@ namespace MusicPlayer
                 var itens = _fila.Itens;
                 var indice = itens.IndexOf(item);
                 _fila.Remover([item]);
-                itens = _fila.Itens;
                 if (itens.Count > 0)
                 {
                     var proximo = itens[Math.Min(indice, itens.Count - 1)];

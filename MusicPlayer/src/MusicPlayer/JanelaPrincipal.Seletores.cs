@@ -167,9 +167,8 @@ namespace MusicPlayer
                 // Making Close the default means pressing Enter cancels rather than confirms.
                 dialog.DefaultButton = ContentDialogButton.Close;
 
-                ContentDialogResult result = await dialog.ShowAsync();
                 // Only the confirm button gives true. Cancel or any other dismissal gives false.
-                return result == ContentDialogResult.Primary;
+                return await dialog.ShowAsync() == ContentDialogResult.Primary;
             }
             finally
             {
