@@ -97,7 +97,7 @@ public sealed partial class JanelaPrincipal : Window
     private const double ToleranciaFimRolagem = 0.5;
     private ScrollViewer? _rolagemFila;
 
-    /// <summary>Processa as reproduções solicitadas antes do lançamento.</summary>
+    /// <summary>Prepara o temporizador que agrupa os caminhos recebidos pelas ativações.</summary>
     private void ConfigurarAtivacao()
     {
         _temporizadorAtivacao = _filaInterface.CreateTimer();
@@ -439,7 +439,7 @@ public sealed partial class JanelaPrincipal : Window
     }
 
     /// <summary>
-    /// Aguarda o trânsito a partir da associação inicial do diálogo ao arraste.
+    /// Liga o arrastar e soltar de arquivos e pastas sobre a janela.
     /// </summary>
     private void ConfigurarArrastarSoltar()
     {

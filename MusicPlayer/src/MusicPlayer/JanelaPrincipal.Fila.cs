@@ -232,8 +232,8 @@ public sealed partial class JanelaPrincipal : Window
                 lvwFila.ScrollIntoView(selecionado);
             }
 
-            // The spin is kept for at least one full turn. With a turn of 800 ms and 300 ms
-            // already spent, it waits 500 ms more. When animations are off, it does not wait.
+            // The spin is kept for at least one full turn. With a turn of 700 ms and 300 ms
+            // already spent, it waits 400 ms more. When animations are off, it does not wait.
             var restante = DuracaoGiroReordenar - inicio.Elapsed;
             if (animado && restante > TimeSpan.Zero)
             {
